@@ -52,7 +52,7 @@ internal static class Program
                 // message for the dialog.
                 if (pipeline.HadErrors)
                 {
-                    string errors = string.Join(Environment.NewLine, pipeline.Streams.Error.Select(error => error.ToString()).ToArray());
+                    string errors = string.Join(Environment.NewLine, pipeline.Streams.Error.Select(error => error.ToString()));
                     throw new InvalidOperationException(errors);
                 }
             }
